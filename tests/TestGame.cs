@@ -16,7 +16,7 @@ namespace Refit.Tests
     [Collection("Game")]
     public abstract class TestGame : IDisposable
     {
-        protected static readonly string SaveRoot = Path.Combine(Path.GetTempPath(), "refit-tests-" + Environment.ProcessId);
+        protected static readonly string SaveRoot = Path.Combine(AppContext.BaseDirectory, "game");
         protected GameObject game;
 
         /// <param name="userCfg">Contents of the REFIT node in PluginData/Refit.user.cfg, or null for none.</param>

@@ -10,7 +10,7 @@ namespace KSP.UI.Screens
     public class ApplicationLauncher
     {
         [System.Flags]
-        public enum AppScenes { NEVER = 0, SPACECENTER = 1, FLIGHT = 2, MAPVIEW = 4, VAB = 8, SPH = 16, TRACKSTATION = 32, ALWAYS = 63 }
+        public enum AppScenes { NEVER = 0, SPACECENTER = 1, FLIGHT = 2, MAPVIEW = 4, VAB = 8, SPH = 16, TRACKSTATION = 32 }
 
         /// <summary>Set while a scene with a toolbar is up.</summary>
         public static ApplicationLauncher Instance { get; set; }

@@ -7,7 +7,7 @@ using System.Runtime.CompilerServices;
 [AttributeUsage(AttributeTargets.Class)]
 public class KSPAddon : Attribute
 {
-    public enum Startup { Instantly, MainMenu, SpaceCentre, Flight, EditorAny, TrackingStation }
+    public enum Startup { Instantly }
 
     public Startup startup;
     public bool once;

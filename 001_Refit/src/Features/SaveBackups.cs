@@ -42,7 +42,7 @@ namespace Refit.Features
             // Called by the game's save; a failure is logged and never thrown back into it.
             try
             {
-                string saveDir = Path.Combine(Path.Combine(KSPUtil.ApplicationRootPath, "saves"), HighLogic.SaveFolder);
+                string saveDir = Path.Combine(KSPUtil.ApplicationRootPath, "saves", HighLogic.SaveFolder);
                 string source = Path.Combine(saveDir, "persistent.sfs");
                 if (!File.Exists(source)) { RefitLog.Warn("SaveBackups: no save file at " + source); return; }
                 string backupDir = Path.Combine(saveDir, BackupFolder);
