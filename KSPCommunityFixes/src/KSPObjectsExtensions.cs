@@ -9,9 +9,9 @@ namespace KSPCommunityFixes {
 		public static List<PartModule> FindModulesImplementingReadOnly<T>(this Part part) {
 			var modules = new List<PartModule>();
 			if (part == null) return modules;
-			var modules1 = part.Modules;
-			for (int i = 0, modules1Count = modules1.Count; i < modules1Count; i++) {
-				PartModule module = modules1[i];
+			var partModules = part.Modules;
+			for (int i = 0, partModulesCount = partModules.Count; i < partModulesCount; i++) {
+				PartModule module = partModules[i];
 				if (module is T) modules.Add(module);
 			}
 
