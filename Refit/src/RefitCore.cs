@@ -33,7 +33,7 @@ namespace Refit
             new MemoryGuard()
         };
 
-        internal System.Collections.Generic.IList<RefitFeature> Features => features;
+        internal IList<RefitFeature> Features => features;
 
         void Awake()
         {

@@ -106,8 +106,7 @@ namespace Refit.Fixes
             applied = true;
             // Every concrete RefitFix in this assembly is picked up; each needs a parameterless
             // constructor.
-            Type[] fixTypes = System.Reflection.Assembly.GetExecutingAssembly().GetTypes();
-            foreach (Type type in fixTypes)
+            foreach (Type type in Assembly.GetExecutingAssembly().GetTypes())
             {
                 if (type.IsAbstract || !typeof(RefitFix).IsAssignableFrom(type)) continue;
                 try { all.Add((RefitFix)Activator.CreateInstance(type)); }
