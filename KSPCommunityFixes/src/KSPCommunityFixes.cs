@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection.Emit;
-using UnityEngine;
 
 namespace KSPCommunityFixes {
 	// API class, contains main properties and methods to work with KSPCF patches

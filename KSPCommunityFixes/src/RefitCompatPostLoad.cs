@@ -1,6 +1,3 @@
-using KSP.UI.Screens;
-using UnityEngine;
-
 namespace KSPCommunityFixes {
 	public static class RefitCompatPostLoad {
 		/// <summary>

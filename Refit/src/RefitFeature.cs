@@ -1,6 +1,4 @@
 using System;
-using HarmonyLib;
-using Refit.Fixes;
 using UnityEngine;
 
 namespace Refit
