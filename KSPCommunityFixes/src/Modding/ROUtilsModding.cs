@@ -25,7 +25,7 @@ namespace KSPCommunityFixes.Modding {
 			if (type == null) return DataType.Unsupported;
 			if (type == typeof(string) || type.IsEnum || type.IsPrimitive) return DataType.Value; // strings, enums, primitives
 			// Any failure from the stock check maps to Unsupported, as does a missing method.
-			try { return (StockIsValue != null && (bool)StockIsValue.Invoke(null, new object[] { type }) ? DataType.Value : DataType.Unsupported); } // other stock value types
+			try { return StockIsValue != null && (bool)StockIsValue.Invoke(null, new object[] { type }) ? DataType.Value : DataType.Unsupported; } // other stock value types
 			catch (Exception) { return DataType.Unsupported; }
 		}
 
